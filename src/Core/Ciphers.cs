@@ -1,0 +1,1 @@
+namespace CipherStudio.Core.Ciphers;

@@ -1,0 +1,59 @@
+using System;
+using System.Threading.Tasks;
+using Avalonia.Interactivity;
+
+namespace CipherStudio.CrossPlatform;
+
+/// <summary>
+/// The window's messages and confirmations, shown in DialogOverlay the way the other overlays are.
+/// </summary>
+public partial class MainWindow
+{
+    private TaskCompletionSource<bool>? _dialogAnswer;
+
+    private void RunSafely(Action action)
+    {
+        try { action(); }
+        catch (Exception exception) { ShowMessage(exception.Message); }
+    }
+
+    private void ShowMessage(string message) => ShowDialog(message, false);
+
+    private Task<bool> ConfirmAsync(string message)
+    {
+        ShowDialog(message, true);
+        _dialogAnswer = new TaskCompletionSource<bool>();
+        return _dialogAnswer.Task;
+    }
+
+    private void ShowDialog(string message, bool askYesNo)
+    {
+        // A dialog replaced before it was answered counts as declined.
+        _dialogAnswer?.TrySetResult(false);
+        _dialogAnswer = null;
+        DialogMessageText.Text = message;
+        DialogYesButton.IsVisible = DialogNoButton.IsVisible = askYesNo;
+        DialogOkButton.IsVisible = !askYesNo;
+        DialogOverlay.IsVisible = true;
+    }
+
+    private void DialogAnswer_Click(object? sender, RoutedEventArgs e)
+    {
+        DialogOverlay.IsVisible = false;
+        _dialogAnswer?.TrySetResult(sender == DialogYesButton);
+        _dialogAnswer = null;
+    }
+
+    private async Task CopyIfPresentAsync(string text)
+    {
+        if (!string.IsNullOrEmpty(text) && Clipboard is not null) await Clipboard.SetTextAsync(text);
+    }
+
+    private static string FormatInstalledVersion()
+    {
+        var version = typeof(MainWindow).Assembly.GetName().Version;
+        return version is null ? "unknown" : $"v{version.Major}.{version.Minor}.{version.Build}";
+    }
+
+    private void UpdateLater_Click(object? sender, RoutedEventArgs e) => UpdateOverlay.IsVisible = false;
+}

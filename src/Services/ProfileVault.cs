@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CipherStudio.Services;
+
+public class ProfileVault
+{
+    public string Username { get; set; } = "";
+    public List<ProfileVaultItem> Items { get; set; } = [];
+}

@@ -1,0 +1,6 @@
+namespace CipherStudio.Services;
+
+public class UsbKeyDescriptor
+{
+    public string Label { get; set; } = "";
+}

@@ -1,10 +1,17 @@
-using System;
+using System.IO;
+using CipherStudio.Core.Ciphers;
 
 namespace CipherStudio.Services;
 
-/// <summary>Placeholder until issue #5: only the members the window calls.</summary>
+/// <summary>
+/// The file safe: a separate encrypted copy (.csfile) of any file, and its decrypted copy.
+/// </summary>
 public static class FileEncryptionService
 {
-    public static void Encrypt(string source, string destination, string password) => throw new NotImplementedException("FileEncryptionService is filled by issue #5.");
-    public static void Decrypt(string source, string destination, string password) => throw new NotImplementedException("FileEncryptionService is filled by issue #5.");
+    public static void Encrypt(string source, string destination, string password) =>
+        File.WriteAllBytes(destination, AesGcmPasswordCipher.Encrypt(File.ReadAllBytes(source), password));
+
+    // Decrypt throws before anything is written, so a refused file leaves no output behind.
+    public static void Decrypt(string source, string destination, string password) =>
+        File.WriteAllBytes(destination, AesGcmPasswordCipher.Decrypt(File.ReadAllBytes(source), password));
 }

@@ -406,7 +406,7 @@ public partial class MainWindow : Window
             _settings.PatchNotes = CleanOrDefault(AdminPatchNotesTextBox.Text, "No patch notes have been added for this release.");
             _settings.AppTitle = CleanOrDefault(AdminTitleTextBox.Text, "CIPHER STUDIO");
             _settings.Subtitle = CleanOrDefault(AdminSubtitleTextBox.Text, "Playfair cipher + Morse code encoder / decoder");
-            _settings.FooterText = CleanOrDefault(AdminFooterTextBox.Text, "Cipher Studio is developed by Fenlafen — Teldavio Jaltelio");
+            _settings.FooterText = CleanOrDefault(AdminFooterTextBox.Text, "Cipher Studio is developed by Fenlafen — Jordan Hale");
 
             // Settings are saved before the UI and editors are refreshed from the same object.
             SettingsService.Save(_settings);

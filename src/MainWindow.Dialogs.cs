@@ -11,6 +11,12 @@ public partial class MainWindow
 {
     private TaskCompletionSource<bool>? _dialogAnswer;
 
+    protected override void OnOpened(EventArgs e)
+    {
+        base.OnOpened(e);
+        _ = CheckForUpdatesAsync(false, false);
+    }
+
     private void RunSafely(Action action)
     {
         try { action(); }

@@ -1,6 +1,7 @@
+using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using System.Threading.Tasks;
+using Avalonia.Input.Platform;
 using Xunit;
 
 namespace CipherStudio.Tests;
@@ -35,7 +36,7 @@ public class TextCipherTests
         }
 
         window.Click("MorsePanel", "Copy");
-        Assert.Equal("MEET ME AT DAWN, 7 O'CLOCK! JAZZ FIZZ", await window.Clipboard!.GetTextAsync());
+        Assert.Equal("MEET ME AT DAWN, 7 O'CLOCK! JAZZ FIZZ", await window.Clipboard!.TryGetTextAsync());
         window.Click("MorsePanel", "Clear");
         Assert.Equal(("", ""), (window.Text("MorseInputTextBox") ?? "", window.Text("MorseOutputTextBox") ?? ""));
     }

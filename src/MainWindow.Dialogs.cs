@@ -45,9 +45,11 @@ public partial class MainWindow
 
     private void DialogAnswer_Click(object? sender, RoutedEventArgs e)
     {
-        DialogOverlay.IsVisible = false;
-        _dialogAnswer?.TrySetResult(sender == DialogYesButton);
+        // The answer is taken before it is given, because the awaiting code may ask a next question at once.
+        var answer = _dialogAnswer;
         _dialogAnswer = null;
+        DialogOverlay.IsVisible = false;
+        answer?.TrySetResult(sender == DialogYesButton);
     }
 
     private async Task CopyIfPresentAsync(string text)

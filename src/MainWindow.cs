@@ -122,7 +122,7 @@ public partial class MainWindow : Window
     var destinationFile = await StorageProvider.SaveFilePickerAsync(new Avalonia.Platform.Storage.FilePickerSaveOptions
     {
       Title = "Save Cipher Studio vault",
-      SuggestedFileName = Path.GetFileName(source) + ".csvault",
+      SuggestedFileName = Path.GetFileName(Path.TrimEndingDirectorySeparator(source)) + ".csvault",
       DefaultExtension = "csvault",
       FileTypeChoices = [new Avalonia.Platform.Storage.FilePickerFileType("Cipher Studio vault") { Patterns = ["*.csvault"] }]
     });

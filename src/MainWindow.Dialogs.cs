@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Avalonia.Interactivity;
+using CipherStudio.Services;
 
 namespace CipherStudio.CrossPlatform;
 
@@ -57,11 +58,7 @@ public partial class MainWindow
         if (!string.IsNullOrEmpty(text) && Clipboard is not null) await Clipboard.SetTextAsync(text);
     }
 
-    private static string FormatInstalledVersion()
-    {
-        var version = typeof(MainWindow).Assembly.GetName().Version;
-        return version is null ? "unknown" : $"v{version.Major}.{version.Minor}.{version.Build}";
-    }
+    private static string FormatInstalledVersion() => "v" + UpdateService.InstalledVersion;
 
     private void UpdateLater_Click(object? sender, RoutedEventArgs e) => UpdateOverlay.IsVisible = false;
 }

@@ -3,7 +3,7 @@ using System;
 namespace CipherStudio.Services;
 
 /// <summary>An admin sign-in: a salted PBKDF2-SHA256 hash (Base64) rather than the password.</summary>
-public class AdminAccount
+public record AdminAccount
 {
     public string Username { get; set; } = "";
     public string PasswordHash { get; set; } = "";

@@ -15,6 +15,8 @@ public static class AdminAccountService
 {
     private const string FileName = "admin-accounts.json";
     private const int Iterations = 100_000;
+    // Hashed once: the window lists the accounts at start and after every change.
+    private static readonly Lazy<AdminAccount> DefaultAccount = new(() => NewAccount("admin", "cipherstudio"));
 
     public static AdminAccount? Authenticate(string username, string password)
     {
@@ -25,7 +27,7 @@ public static class AdminAccountService
     public static List<AdminAccount> GetAccounts()
     {
         var path = SettingsService.DataPath(FileName);
-        return File.Exists(path) ? JsonSerializer.Deserialize<List<AdminAccount>>(File.ReadAllText(path))! : [NewAccount("admin", "cipherstudio")];
+        return File.Exists(path) ? JsonSerializer.Deserialize<List<AdminAccount>>(File.ReadAllText(path))! : [DefaultAccount.Value with { }];
     }
 
     public static void CreateAccount(string username, string password)

@@ -20,8 +20,17 @@ public static class UpdateService
     public static bool IsNewer(UpdateManifest manifest)
     {
         if (!Version.TryParse(manifest.Version.Trim().TrimStart('v', 'V'), out var offered)) return false;
-        var installed = typeof(UpdateService).Assembly.GetName().Version!;
-        return new Version(offered.Major, offered.Minor, Math.Max(offered.Build, 0)) > new Version(installed.Major, installed.Minor, installed.Build);
+        return new Version(offered.Major, offered.Minor, Math.Max(offered.Build, 0)) > InstalledVersion;
+    }
+
+    /// <summary>This program's own version as major.minor.build, which the window shows too.</summary>
+    internal static Version InstalledVersion
+    {
+        get
+        {
+            var version = typeof(UpdateService).Assembly.GetName().Version!;
+            return new Version(version.Major, version.Minor, version.Build);
+        }
     }
 
     public static async Task<string> DownloadInstallerAsync(UpdateManifest manifest, IProgress<int> progress)

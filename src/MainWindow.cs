@@ -92,7 +92,7 @@ public partial class MainWindow : Window
     // IOException on a drive that is not ready. Only removable drives are listed.
     var drives = DriveInfo.GetDrives()
       .Where(drive => drive.IsReady && drive.DriveType == DriveType.Removable)
-      .Select(drive => $"{drive.Name} — {drive.VolumeLabel} ({FormatBytes(drive.TotalSize)} available: {FormatBytes(drive.AvailableFreeSpace)})")
+      .Select(drive => $"{drive.Name} — {drive.VolumeLabel} ({FormatBytes(drive.TotalSize)} total, {FormatBytes(drive.AvailableFreeSpace)} available)")
       .ToList();
     foreach (var volume in drives) VolumeComboBox.Items.Add(volume);
     // -1 leaves nothing selected when the list is empty.
@@ -248,7 +248,8 @@ public partial class MainWindow : Window
       // Validation runs before Add so that a rejected item never enters the in-memory list.
       ProfileVaultService.ValidateItem(item);
       _openProfileVault.Items.Add(item);
-      ProfileVaultService.Save(_openProfileVault, _openProfileMasterPassword);
+      try { ProfileVaultService.Save(_openProfileVault, _openProfileMasterPassword); }
+      catch { _openProfileVault.Items.Remove(item); throw; }
       // The inputs are cleared only after Save has returned. A failure leaves them filled so the
       // user can retry.
       ProfileItemTitleTextBox.Clear(); ProfileItemUsernameTextBox.Clear(); ProfileItemSecretTextBox.Clear(); ProfileItemNotesTextBox.Clear();
@@ -287,7 +288,8 @@ public partial class MainWindow : Window
         catch (ArgumentException) { }
       }
       // The vault is saved even when no row was accepted.
-      ProfileVaultService.Save(_openProfileVault, _openProfileMasterPassword);
+      try { ProfileVaultService.Save(_openProfileVault, _openProfileMasterPassword); }
+      catch { _openProfileVault.Items.RemoveRange(_openProfileVault.Items.Count - accepted, accepted); throw; }
       RefreshProfileItems();
       // The source CSV is only considered for removal after Save has returned. It also needs two
       // opt-ins: the checkbox and a second confirmation.
